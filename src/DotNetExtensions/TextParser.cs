@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Linq;
 using System.Net;
 using System.Text;
 
@@ -311,9 +312,7 @@ namespace GalvoNex.DotNetExtensions
 						stopString = true;
 						if (!skipStopString) break;
 
-						// Consuming the stop string moves pos without line counting, so a stop
-						// string that holds '\n' leaves lineNumber behind.
-						pos += str.Length;
+						SkipPassage(str);
 						break;
 					}
 				}
@@ -1046,19 +1045,11 @@ namespace GalvoNex.DotNetExtensions
 			}
 			else
 			{
-				// An unquoted value that reaches the end of the text is reported as not closed, so
-				// it must be followed by a stop character.
-				savedPos = pos;
+				// An unquoted value ends at a stop character or at the end of the text.
 				temp.Length = 0;
 
-				for (; ; )
+				while (pos < length)
 				{
-					if (pos >= length)
-					{
-						Pos = savedPos;
-						Exception("HTML attribute value not closed");
-					}
-
 					char ch = text[pos];
 
 					if (char.IsWhiteSpace(ch) ||
@@ -1123,9 +1114,8 @@ namespace GalvoNex.DotNetExtensions
 			{
 				char ch = text[pos];
 
-				// Signs are collected anywhere in the run, so "1-2" is gathered whole and then
-				// rejected by TryParse, with the error reported at the start of the number.
-				if ((ch < '0' || ch > '9') && ch != '+' && ch != '-') break;
+				// A sign is taken at the start only, so "1-2" reads 1 and leaves "-2".
+				if ((ch < '0' || ch > '9') && ((ch != '+' && ch != '-') || temp.Length > 0)) break;
 
 				temp.Append(ch);
 				pos++;
@@ -1151,7 +1141,7 @@ namespace GalvoNex.DotNetExtensions
 			{
 				char ch = text[pos];
 
-				if ((ch < '0' || ch > '9') && ch != '+' && ch != '-') break;
+				if ((ch < '0' || ch > '9') && ((ch != '+' && ch != '-') || temp.Length > 0)) break;
 
 				temp.Append(ch);
 				pos++;
@@ -1309,17 +1299,17 @@ namespace GalvoNex.DotNetExtensions
 			decimal result = 0;
 			bool found = false;
 
-			// ReadChar has already consumed the stopping character when the loop breaks, so the
-			// first non-digit after the number is also used up.
+			// The character that ends the number is only peeked at, so it stays unread.
 			while (!IsAtEnd)
 			{
-				char ch = ReadChar();
+				char ch = PeekChar;
 				// The group separator is taken from the current culture and skipped, so with a ','
 				// separator "1,0,1" reads as 5.
-				if (ch == CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator[0]) continue;
+				if (ch == CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator[0]) { pos++; continue; }
 
 				if (!(ch == '0' || ch == '1')) break;
 
+				pos++;
 				found = true;
 				result = 2 * result;
 				if (ch == '1') result++;
@@ -1342,11 +1332,11 @@ namespace GalvoNex.DotNetExtensions
 
 			while (!IsAtEnd)
 			{
-				char ch = ReadChar();
+				char ch = PeekChar;
 
 				// Upper-casing first lets 'a' to 'f' share the 'A' to 'F' branch.
 				ch = char.ToUpper(ch);
-				if (ch == CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator[0]) continue;
+				if (ch == CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator[0]) { pos++; continue; }
 
 				if (ch >= '0' && ch <= '9')
 				{
@@ -1360,6 +1350,8 @@ namespace GalvoNex.DotNetExtensions
 					result = 16 * result + 10 + (ch - 'A');
 				}
 				else break;
+
+				pos++;
 			}
 
 
@@ -1622,13 +1614,11 @@ namespace GalvoNex.DotNetExtensions
 
 			ParseException exception = new ParseException(text, pos, lineNumber, ColumnNumber, translatedText, ex, arguments);
 
-			// The source details go into the inner exception's Data here, not into the new
-			// ParseException.
 			if (Source.IsVisible())
-			    ex.Data.Add("Source", Source);
+			    exception.Data.Add("Source", Source);
 
 			if (PathName.IsVisible())
-			    ex.Data.Add("PathName", PathName);
+			    exception.Data.Add("PathName", PathName);
 
 			throw exception;
 		}
