@@ -16,7 +16,6 @@ namespace GalvoNex.Tests
 			string directory = Path.Combine(Path.GetTempPath(), "GalvoNexTests" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(directory);
 			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", directory);
-			Environment.SetEnvironmentVariable("APPDATA", directory);
 		}
 
 		// Use
