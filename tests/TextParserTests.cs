@@ -62,9 +62,19 @@ namespace GalvoNex.Tests
 			Assert.Equal(3, parser.Pos);
 			Assert.True(parser.OptionalPassage(":"));
 			Assert.Equal("value", parser.ReadPassageWithoutBlanksAndSkipStop(";"));
-			parser.Passage(";");
 			Assert.Throws<ParseException>(() => parser.Passage("REST"));
 			parser.Symbol("REST", StringComparison.OrdinalIgnoreCase);
+			Assert.True(parser.IsAtEnd);
+		}
+
+		[Fact]
+		public void ReadPassageWithoutBlanksAndSkipStopReadsAListItemByItem()
+		{
+			var parser = new TextParser("  a; b;c");
+
+			Assert.Equal("a", parser.ReadPassageWithoutBlanksAndSkipStop(";"));
+			Assert.Equal("b", parser.ReadPassageWithoutBlanksAndSkipStop(";"));
+			Assert.Equal("c", parser.ReadPassageWithoutBlanksAndSkipStop(";"));
 			Assert.True(parser.IsAtEnd);
 		}
 

@@ -368,7 +368,7 @@ namespace GalvoNex.DotNetExtensions
 		public string ReadPassageWithoutBlanksAndSkipStop(params string[] stopStrings)
 		{
 			SkipWhiteSpace();
-			return ReadPassageUntilStopStrings(stopStrings);
+			return ReadPassage(stopStrings);
 		}
 		#endregion
 
