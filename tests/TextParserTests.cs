@@ -1,5 +1,6 @@
 using GalvoNex.DotNetExtensions;
 using System;
+using System.Globalization;
 using System.IO;
 using Xunit;
 
@@ -253,6 +254,15 @@ namespace GalvoNex.Tests
 			Assert.Equal(150.0, parser.Double());
 			Assert.Contains("Valid US 'Double' expected", Assert.Throws<ParseException>(() => parser.Double()).Message);
 			Assert.Contains("Valid US 'Decimal' expected", Assert.Throws<ParseException>(() => parser.Decimal()).Message);
+
+			// US format whatever the current culture, and Double hands a trailing group separator back too.
+			InCulture("de-DE", () =>
+			{
+				parser = new TextParser("1.5 2'000.25'");
+				Assert.Equal(1.5m, parser.Decimal());
+				Assert.Equal(2000.25, parser.Double());
+				Assert.True(parser.CheckForChar('\''));
+			});
 		}
 
 		[Fact]
@@ -267,6 +277,25 @@ namespace GalvoNex.Tests
 			Assert.Equal(1, parser.LineNumber);
 			Assert.Throws<ParseException>(() => parser.Hex());
 			Assert.Throws<ParseException>(() => parser.Binary());
+
+			// A delimiter that is also the group separator ends the number and stays unread.
+			InCulture("en-US", () =>
+			{
+				parser = new TextParser("1,01, f,f,");
+				Assert.Equal(5m, parser.Binary());
+				parser.Symbol(",");
+				Assert.Equal(255m, parser.Hex());
+				parser.Symbol(",");
+			});
+		}
+
+		// InCulture
+		private static void InCulture(string name, Action action)
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo(name);
+			try { action(); }
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 
 		#endregion

@@ -1218,7 +1218,7 @@ namespace GalvoNex.DotNetExtensions
 			decimal n;
 			if (!decimal.TryParse(temp.ToString(),
 				NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent,
-				null, out n))
+				CultureInfo.InvariantCulture, out n))
 			{
 				Pos = readStart;
 				Exception("Valid US 'Decimal' expected");
@@ -1280,10 +1280,12 @@ namespace GalvoNex.DotNetExtensions
 				pos++;
 			}
 
+			if (pos > readStart && text[pos - 1] == '\'') pos--;
+
 			double n;
 			if (!double.TryParse(temp.ToString(),
 				NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent,
-				null, out n))
+				CultureInfo.InvariantCulture, out n))
 			{
 				Pos = readStart;
 				Exception("Valid US 'Double' expected");
@@ -1314,6 +1316,9 @@ namespace GalvoNex.DotNetExtensions
 				result = 2 * result;
 				if (ch == '1') result++;
 			}
+
+			// A trailing group separator is handed back to the text, so in "101," the ',' stays unread.
+			if (pos > readStart && text[pos - 1] == CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator[0]) pos--;
 
 			if (!found)
 			{
@@ -1354,6 +1359,7 @@ namespace GalvoNex.DotNetExtensions
 				pos++;
 			}
 
+			if (pos > readStart && text[pos - 1] == CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator[0]) pos--;
 
 			if (!found)
 			{
