@@ -667,6 +667,10 @@ namespace GalvoNex.MightyDesktopExplorerExtension
                         menu.Click -= this.AnalyzeBiggestFiles_Click;
                         break;
 
+                    case "ListFolder":
+                        menu.Click -= this.ListFolder_Click;
+                        break;
+
                     case "CleanDuplicates":
                         menu.Click -= this.CleanDuplicates_Click;
                         break;
@@ -734,6 +738,10 @@ namespace GalvoNex.MightyDesktopExplorerExtension
 
                     case "ScanForOpenFiles":
                         menu.Click -= this.ScanForOpenFiles_Click;
+                        break;
+
+                    case "Eject":
+                        menu.Click -= this.Eject_Click;
                         break;
 
                     case "UndoLastFileOps":
