@@ -135,19 +135,19 @@ namespace GalvoNex.MightyDesktopExplorerExtension
 
                 // A background click has no selected items, so the folder itself becomes the
                 // single target; this makes m_Items.Count at least 1 in practice.
-                StringList SelectedPaths;
+                StringList selectedPaths;
                 if ((this.SelectedItemPaths != null) && (SelectedItemPaths.Count() > 0))
                 {
-                    SelectedPaths = new StringList(this.SelectedItemPaths);
+                    selectedPaths = new StringList(this.SelectedItemPaths);
                 }
                 else
                 {
-                    SelectedPaths = new StringList (new String[] { this.FolderPath });
+                    selectedPaths = new StringList(new string[] { this.FolderPath });
                 }
                 m_Items = new StringList();
                 bool allDriveRoots = true;
                 bool dosRootSelected = false;
-                foreach (string pathName in SelectedPaths)
+                foreach (string pathName in selectedPaths)
                 {
                     // A null path becomes an empty string, and surrounding whitespace is removed
                     // before the root test and before the path is handed on.
@@ -168,305 +168,305 @@ namespace GalvoNex.MightyDesktopExplorerExtension
 
                 // Appended to entries that open a dialog in the companion tool, so those entries
                 // show "..." the way Windows convention expects.
-                String okay = "…"; // "…" or "..."
+                string ellipsis = "…"; // "…" or "..."
 
                 // Change Case to Title Case
                 if ((m_Items.Count >= 1) && (!dosRootSelected))
                 {
-                    ToolStripMenuItem x = new ToolStripMenuItem();
-                    x.Name = "ChangeCaseToTitleCase";
-                    x.Text = "Change Case to Title Case".T();
-                    x.Click += new EventHandler(this.ChangeCaseToTitleCase_Click);
-                    mainMenu.DropDownItems.Add(x);
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                    menuItem.Name = "ChangeCaseToTitleCase";
+                    menuItem.Text = "Change Case to Title Case".T();
+                    menuItem.Click += new EventHandler(this.ChangeCaseToTitleCase_Click);
+                    mainMenu.DropDownItems.Add(menuItem);
                 }
 
                 // Compare
                 if (m_Items.Count == 0)
                 {
-                    ToolStripMenuItem x = new ToolStripMenuItem();
-                    x.Name = "CompareSomeFiles";
-                    x.Text = "Compare some Files".T() + okay;
-                    x.Click += new EventHandler(this.Compare_Click);
-                    mainMenu.DropDownItems.Add(x);
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                    menuItem.Name = "CompareSomeFiles";
+                    menuItem.Text = "Compare some Files".T() + ellipsis;
+                    menuItem.Click += new EventHandler(this.Compare_Click);
+                    mainMenu.DropDownItems.Add(menuItem);
                 }
                 else
                 if ((m_Items.Count == 1) && (this.IsFile(m_Items[0])))
                 {
-                    ToolStripMenuItem x = new ToolStripMenuItem();
-                    x.Name = "CompareToAnotherFile";
-                    x.Text = "Compare to another File".T() + okay;
-                    x.Click += new EventHandler(this.Compare_Click);
-                    mainMenu.DropDownItems.Add(x);
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                    menuItem.Name = "CompareToAnotherFile";
+                    menuItem.Text = "Compare to another File".T() + ellipsis;
+                    menuItem.Click += new EventHandler(this.Compare_Click);
+                    mainMenu.DropDownItems.Add(menuItem);
                 }
                 else
                 if ((m_Items.Count == 2) && (this.IsFile(m_Items[0])) && (this.IsFile(m_Items[1])))
                 {
-                    ToolStripMenuItem x = new ToolStripMenuItem();
-                    x.Name = "Compare";
-                    x.Text = "Compare".T();
-                    x.Click += new EventHandler(this.Compare_Click);
-                    mainMenu.DropDownItems.Add(x);
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                    menuItem.Name = "Compare";
+                    menuItem.Text = "Compare".T();
+                    menuItem.Click += new EventHandler(this.Compare_Click);
+                    mainMenu.DropDownItems.Add(menuItem);
                 }
 
                 // Replace . and _ by Blanks
                 if ((m_Items.Count >= 1) && (!dosRootSelected))
                 {
-                    ToolStripMenuItem x = new ToolStripMenuItem();
-                    x.Name = "ReplaceDots";
-                    x.Text = "Replace '.' and '_' by Blanks".T();
-                    x.Click += new EventHandler(this.ReplaceDots_Click);
-                    mainMenu.DropDownItems.Add(x);
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                    menuItem.Name = "ReplaceDots";
+                    menuItem.Text = "Replace '.' and '_' by Blanks".T();
+                    menuItem.Click += new EventHandler(this.ReplaceDots_Click);
+                    mainMenu.DropDownItems.Add(menuItem);
                 }
 
                 // Replace - by Blanks
                 if ((m_Items.Count >= 1) && (!dosRootSelected))
                 {
-                    ToolStripMenuItem x = new ToolStripMenuItem();
-                    x.Name = "ReplaceDashes";
-                    x.Text = "Replace '-' by Blanks".T();
-                    x.Click += new EventHandler(this.ReplaceDashes_Click);
-                    mainMenu.DropDownItems.Add(x);
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                    menuItem.Name = "ReplaceDashes";
+                    menuItem.Text = "Replace '-' by Blanks".T();
+                    menuItem.Click += new EventHandler(this.ReplaceDashes_Click);
+                    mainMenu.DropDownItems.Add(menuItem);
                 }
 
                 // String Hunter
                 if (m_Items.Count == 0)
                 {
-                    ToolStripMenuItem x = new ToolStripMenuItem();
-                    x.Name = "StringHunter";
-                    x.Text = "String Hunter".T() + okay;
-                    x.Click += new EventHandler(this.StringHunter_Click);
-                    mainMenu.DropDownItems.Add(x);
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                    menuItem.Name = "StringHunter";
+                    menuItem.Text = "String Hunter".T() + ellipsis;
+                    menuItem.Click += new EventHandler(this.StringHunter_Click);
+                    mainMenu.DropDownItems.Add(menuItem);
                 }
                 else
                 if ((m_Items.Count >= 1) && (this.AreAllDirectories(m_Items)))
                 {
-                    ToolStripMenuItem x = new ToolStripMenuItem();
-                    x.Name = "StringHunterInsideFolder";
-                    x.Text = "String Hunter inside these Folders".T() + okay;
-                    x.Click += new EventHandler(this.StringHunter_Click);
-                    mainMenu.DropDownItems.Add(x);
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                    menuItem.Name = "StringHunterInsideFolder";
+                    menuItem.Text = "String Hunter inside these Folders".T() + ellipsis;
+                    menuItem.Click += new EventHandler(this.StringHunter_Click);
+                    mainMenu.DropDownItems.Add(menuItem);
                 }
 
                 // Copy / Move
                 {
-                    ToolStripMenuItem x = new ToolStripMenuItem();
-                    x.Name = "CopyMove";
-                    x.Text = "Copy/Move".T() + okay;
-                    x.Click += new EventHandler(this.CopyMove_Click);
-                    mainMenu.DropDownItems.Add(x);
+                    ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                    menuItem.Name = "CopyMove";
+                    menuItem.Text = "Copy/Move".T() + ellipsis;
+                    menuItem.Click += new EventHandler(this.CopyMove_Click);
+                    mainMenu.DropDownItems.Add(menuItem);
                 }
 
                     // Rename
                     {
-                        ToolStripMenuItem e = new ToolStripMenuItem();
-                        e.Name = "Rename";
-                        e.Text = "Rename".T() + okay;
-                        e.Click += new EventHandler(this.Rename_Click);
-                        mainMenu.DropDownItems.Add(e);
+                        ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                        menuItem.Name = "Rename";
+                        menuItem.Text = "Rename".T() + ellipsis;
+                        menuItem.Click += new EventHandler(this.Rename_Click);
+                        mainMenu.DropDownItems.Add(menuItem);
                     }
 
                         // View Binary
                         if ((m_Items.Count == 1) && (this.IsFile(m_Items[0])))
                         {
-                            ToolStripMenuItem x2 = new ToolStripMenuItem();
-                            x2.Name = "ViewBinary";
-                            x2.Text = "View Binary".T();
-                            x2.Click += new EventHandler(this.ViewBinary_Click);
-                            mainMenu.DropDownItems.Add(x2);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "ViewBinary";
+                            menuItem.Text = "View Binary".T();
+                            menuItem.Click += new EventHandler(this.ViewBinary_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Scan
                         {
-                            ToolStripMenuItem e2 = new ToolStripMenuItem();
-                            e2.Name = "Scan";
-                            e2.Text = "Scan / Checksum".T() + okay;
-                            e2.Click += new EventHandler(this.Scan_Click);
-                            mainMenu.DropDownItems.Add(e2);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "Scan";
+                            menuItem.Text = "Scan / Checksum".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.Scan_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Concat
                         {
-                            ToolStripMenuItem e3 = new ToolStripMenuItem();
-                            e3.Name = "Concat";
-                            e3.Text = "Concat".T() + okay;
-                            e3.Click += new EventHandler(this.Concat_Click);
-                            mainMenu.DropDownItems.Add(e3);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "Concat";
+                            menuItem.Text = "Concat".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.Concat_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Place in own folder
                         if ((m_Items.Count >= 1) && (this.AreAllFiles(m_Items)))
                         {
-                            ToolStripMenuItem x2 = new ToolStripMenuItem();
-                            x2.Name = "PlaceInOwnFolder";
-                            x2.Text = "Place in own folder".T();
-                            x2.ToolTipText = "Creates a new subfolder with the same name as the file and moves it inside".T();
-                            x2.Click += new EventHandler(this.PlaceInOwnFolder_Click);
-                            mainMenu.DropDownItems.Add(x2);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "PlaceInOwnFolder";
+                            menuItem.Text = "Place in own folder".T();
+                            menuItem.ToolTipText = "Creates a new subfolder with the same name as the file and moves it inside".T();
+                            menuItem.Click += new EventHandler(this.PlaceInOwnFolder_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Unwrap
                         if ((m_Items.Count >= 1) && (this.AreAllDirectories(m_Items)) && (!dosRootSelected))
                         {
-                            ToolStripMenuItem x2 = new ToolStripMenuItem();
-                            x2.Name = "Unwrap";
-                            x2.Text = "Unwrap".T(); // "Umpacken"
-                            x2.ToolTipText = "Moves the content of each folder up to the parent and trashes the empty folder".T();
-                            x2.Click += new EventHandler(this.Unwrap_Click);
-                            mainMenu.DropDownItems.Add(x2);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "Unwrap";
+                            menuItem.Text = "Unwrap".T(); // "Umpacken"
+                            menuItem.ToolTipText = "Moves the content of each folder up to the parent and trashes the empty folder".T();
+                            menuItem.Click += new EventHandler(this.Unwrap_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Move Up
                         if ((m_Items.Count >= 1) && (!dosRootSelected))
                         {
-                            ToolStripMenuItem x2 = new ToolStripMenuItem();
-                            x2.Name = "MoveUp";
-                            x2.Text = "Move Up and Trash Folder".T();
-                            x2.ToolTipText = "Moves the items up to the parent folder and trashes the source folder".T();
-                            x2.Click += new EventHandler(this.MoveUp_Click);
-                            mainMenu.DropDownItems.Add(x2);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "MoveUp";
+                            menuItem.Text = "Move Up and Trash Folder".T();
+                            menuItem.ToolTipText = "Moves the items up to the parent folder and trashes the source folder".T();
+                            menuItem.Click += new EventHandler(this.MoveUp_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Analyze Folder
                         if ((m_Items.Count == 1) && (this.IsDirectory(m_Items[0])))
                         {
-                            ToolStripMenuItem x4 = new ToolStripMenuItem();
-                            x4.Name = "AnalyzeFolder";
-                            x4.Text = "Analyze this Folder".T() + okay;
-                            x4.Click += new EventHandler(this.AnalyzeFolder_Click);
-                            mainMenu.DropDownItems.Add(x4);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "AnalyzeFolder";
+                            menuItem.Text = "Analyze this Folder".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.AnalyzeFolder_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Analyze Biggest Files
                         if ((m_Items.Count == 1) && (this.IsDirectory(m_Items[0])))
                         {
-                            ToolStripMenuItem x4 = new ToolStripMenuItem();
-                            x4.Name = "AnalyzeBiggestFiles";
-                            x4.Text = "Analyze the biggest files in this Folder".T() + okay;
-                            x4.Click += new EventHandler(this.AnalyzeBiggestFiles_Click);
-                            mainMenu.DropDownItems.Add(x4);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "AnalyzeBiggestFiles";
+                            menuItem.Text = "Analyze the biggest files in this Folder".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.AnalyzeBiggestFiles_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // List Folder
                         if ((m_Items.Count == 1) && (this.IsDirectory(m_Items[0])))
                         {
-                            ToolStripMenuItem x4 = new ToolStripMenuItem();
-                            x4.Name = "ListFolder";
-                            x4.Text = "Generate Listing of this Folder".T() + okay;
-                            x4.Click += new EventHandler(this.ListFolder_Click);
-                            mainMenu.DropDownItems.Add(x4);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "ListFolder";
+                            menuItem.Text = "Generate Listing of this Folder".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.ListFolder_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Clean Duplicates
                         if (m_Items.Count == 0)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "CleanDuplicates";
-                            x.Text = "Clean Duplicates".T() + okay;
-                            x.Click += new EventHandler(this.CleanDuplicates_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "CleanDuplicates";
+                            menuItem.Text = "Clean Duplicates".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.CleanDuplicates_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
                         else
                           if ((m_Items.Count == 1) && (this.IsDirectory(m_Items[0])))
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "CleanDuplicatesInFolder";
-                            x.Text = "Clean Duplicates in this Folder".T() + okay;
-                            x.Click += new EventHandler(this.CleanDuplicatesInFolder_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "CleanDuplicatesInFolder";
+                            menuItem.Text = "Clean Duplicates in this Folder".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.CleanDuplicatesInFolder_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
 
-                            x = new ToolStripMenuItem();
-                            x.Name = "CleanDuplicatesOfAnotherFolder";
-                            x.Text = "Clean Duplicates of another folder in this Folder".T() + okay;
-                            x.Click += new EventHandler(this.CleanDuplicatesOfAnotherFolder_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "CleanDuplicatesOfAnotherFolder";
+                            menuItem.Text = "Clean Duplicates of another folder in this Folder".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.CleanDuplicatesOfAnotherFolder_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
                         else
                           if ((m_Items.Count == 2) && (this.IsDirectory(m_Items[0])) && (this.IsDirectory(m_Items[1])))
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "CleanDuplicatesLookingUp";
-                            x.Text = "Clean Duplicates in Folder by looking up".T() + okay;
-                            x.Click += new EventHandler(this.CleanDuplicatesLookingUp_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "CleanDuplicatesLookingUp";
+                            menuItem.Text = "Clean Duplicates in Folder by looking up".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.CleanDuplicatesLookingUp_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Truncate
                         if (m_Items.Count > 0)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "Truncate";
-                            x.Text = "Truncate these Items".T();
-                            x.Click += new EventHandler(this.Truncate_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "Truncate";
+                            menuItem.Text = "Truncate these Items".T();
+                            menuItem.Click += new EventHandler(this.Truncate_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Truncate Duplicates
                         if (m_Items.Count == 0)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "TruncateDuplicates";
-                            x.Text = "Truncate Duplicates".T() + okay;
-                            x.Click += new EventHandler(this.TruncateDuplicates_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "TruncateDuplicates";
+                            menuItem.Text = "Truncate Duplicates".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.TruncateDuplicates_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
                         else
                           if (m_Items.Count == 1)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "TruncateDuplicatesOfSeries";
-                            x.Text = "Truncate Duplicates of this series".T() + okay;
-                            x.Click += new EventHandler(this.TruncateDuplicates_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "TruncateDuplicatesOfSeries";
+                            menuItem.Text = "Truncate Duplicates of this series".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.TruncateDuplicates_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Empty
                         if (m_Items.Count > 0)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "TrashEmpty";
-                            x.Text = "Trash Empty Items".T();
-                            x.Click += new EventHandler(this.TrashEmpty_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "TrashEmpty";
+                            menuItem.Text = "Trash Empty Items".T();
+                            menuItem.Click += new EventHandler(this.TrashEmpty_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Command Shell
                         if ((m_Items.Count == 1) && (m_Items[0].Length >= 3) && (m_Items[0][1] == ':'))
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "OpenCommandShell";
-                            x.Text = "Open Command Shell here".T();
-                            x.Click += new EventHandler(this.OpenCommandShell_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "OpenCommandShell";
+                            menuItem.Text = "Open Command Shell here".T();
+                            menuItem.Click += new EventHandler(this.OpenCommandShell_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Explore
                         if ((m_Items.Count == 1) && (m_Items[0].Length >= 3) && (m_Items[0][1] == ':'))
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "Explore";
-                            x.Text = "Explore".T();
-                            x.Click += new EventHandler(this.Explore_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "Explore";
+                            menuItem.Text = "Explore".T();
+                            menuItem.Click += new EventHandler(this.Explore_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Empty Trashbin 
                         if ((m_Items.Count > 0) && allDriveRoots)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "EmptyTrashBin";
-                            x.Text = "Empty Trash Bin".T();
-                            x.Click += new EventHandler(this.EmptyTrashBin_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "EmptyTrashBin";
+                            menuItem.Text = "Empty Trash Bin".T();
+                            menuItem.Click += new EventHandler(this.EmptyTrashBin_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Stamp
                         if (m_Items.Count >= 1)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "Stamp";
-                            x.Text = "Stamp".T() + okay;
-                            x.Click += new EventHandler(this.Stamp_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "Stamp";
+                            menuItem.Text = "Stamp".T() + ellipsis;
+                            menuItem.Click += new EventHandler(this.Stamp_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
 
@@ -475,62 +475,62 @@ namespace GalvoNex.MightyDesktopExplorerExtension
                             || 
                             ((m_Items.Count == 2) && (this.IsFile(m_Items[0])) && (this.IsFile(m_Items[1]))))
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "VerifyIntegrity";
-                            x.Text = "Verify Integrity".T();
-                            x.Click += new EventHandler(this.VerifyIntegrity_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "VerifyIntegrity";
+                            menuItem.Text = "Verify Integrity".T();
+                            menuItem.Click += new EventHandler(this.VerifyIntegrity_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Add to Quick Items
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "AddToQuickItems";
-                            x.Text = "Add to Quick Items".T();
-                            x.Click += new EventHandler(this.AddToQuickItems_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "AddToQuickItems";
+                            menuItem.Text = "Add to Quick Items".T();
+                            menuItem.Click += new EventHandler(this.AddToQuickItems_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Add to File Protector
                         if ((m_Items.Count >= 1) && (this.AreAllFiles(m_Items)))
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "AddToFileProtector";
-                            x.Text = "Add to File Protector".T();
-                            x.Click += new EventHandler(this.AddToFileProtector_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "AddToFileProtector";
+                            menuItem.Text = "Add to File Protector".T();
+                            menuItem.Click += new EventHandler(this.AddToFileProtector_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Trash
                         if (!dosRootSelected)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "Trash";
-                            x.Text = "Trash|V".T();
-                            x.ToolTipText = "Trashes files and folders (doesn't support long paths)".T();
-                            x.Click += new EventHandler(this.Trash_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "Trash";
+                            menuItem.Text = "Trash|V".T();
+                            menuItem.ToolTipText = "Trashes files and folders (doesn't support long paths)".T();
+                            menuItem.Click += new EventHandler(this.Trash_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Delete
                         if (!dosRootSelected)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "Delete";
-                            x.Text = "Delete".T();
-                            x.ToolTipText = "Deletes files and folders even if the path is long".T();
-                            x.Click += new EventHandler(this.Delete_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "Delete";
+                            menuItem.Text = "Delete".T();
+                            menuItem.ToolTipText = "Deletes files and folders even if the path is long".T();
+                            menuItem.Click += new EventHandler(this.Delete_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Scan for open Files
                         if (m_Items.Count == 1)
                         {
-                            ToolStripMenuItem x = new ToolStripMenuItem();
-                            x.Name = "ScanForOpenFiles";
-                            x.Text = "Who has this open?".T();
-                            x.Click += new EventHandler(this.ScanForOpenFiles_Click);
-                            mainMenu.DropDownItems.Add(x);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "ScanForOpenFiles";
+                            menuItem.Text = "Who has this open?".T();
+                            menuItem.Click += new EventHandler(this.ScanForOpenFiles_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // The separator sets the drive and history entries below apart from the
@@ -538,31 +538,31 @@ namespace GalvoNex.MightyDesktopExplorerExtension
                         mainMenu.DropDownItems.Add(new ToolStripSeparator());
 
                         // Eject
-                        if (m_Items.Count > 0 & allDriveRoots)
+                        if ((m_Items.Count > 0) && allDriveRoots)
                         {
-                            ToolStripMenuItem y = new ToolStripMenuItem();
-                            y.Name = "Eject";
-                            y.Text = "Eject".T();
-                            y.Click += new EventHandler(this.Eject_Click);
-                            mainMenu.DropDownItems.Add(y);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "Eject";
+                            menuItem.Text = "Eject".T();
+                            menuItem.Click += new EventHandler(this.Eject_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Undo last file ops
                         {
-                            ToolStripMenuItem y = new ToolStripMenuItem();
-                            y.Name = "UndoLastFileOps";
-                            y.Text = "Undo Last File Operations".T();
-                            y.Click += new EventHandler(this.UndoLastFileOps_Click);
-                            mainMenu.DropDownItems.Add(y);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "UndoLastFileOps";
+                            menuItem.Text = "Undo Last File Operations".T();
+                            menuItem.Click += new EventHandler(this.UndoLastFileOps_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         // Redo last file ops
                         {
-                            ToolStripMenuItem y = new ToolStripMenuItem();
-                            y.Name = "RedoLastFileOps";
-                            y.Text = "Redo Last File Operations".T();
-                            y.Click += new EventHandler(this.RedoLastFileOps_Click);
-                            mainMenu.DropDownItems.Add(y);
+                            ToolStripMenuItem menuItem = new ToolStripMenuItem();
+                            menuItem.Name = "RedoLastFileOps";
+                            menuItem.Text = "Redo Last File Operations".T();
+                            menuItem.Click += new EventHandler(this.RedoLastFileOps_Click);
+                            mainMenu.DropDownItems.Add(menuItem);
                         }
 
                         m_Menu = new ContextMenuStrip();
@@ -797,9 +797,8 @@ namespace GalvoNex.MightyDesktopExplorerExtension
                 if (i > 0) { pattern += "+"; }
                 pattern += m_Items[i].QuoteDos();
             }
-            var Patterns = new StringList(new string[] { pattern });
 
-            this.CallServer("StringHunter", Patterns);
+            this.CallServer("StringHunter", new StringList(new string[] { pattern }));
         }
 
         // CopyMove_Click
@@ -1079,12 +1078,10 @@ namespace GalvoNex.MightyDesktopExplorerExtension
         // AddToFileProtector_Click
         private void AddToFileProtector_Click(object sender, EventArgs e)
         {
-            var pathNames = new StringList(m_Items);
-
             var options = new ArgumentList();
             options.Add("Stay");
 
-            this.CallServer("Protect", pathNames, options: options);
+            this.CallServer("Protect", options: options);
         }
 
         // Trash_Click
@@ -1273,9 +1270,9 @@ namespace GalvoNex.MightyDesktopExplorerExtension
         // Intersects
         private bool Intersects(StringList extensions, string[] audioFileExtensions)
         {
-            foreach (string audioFileExtension in extensions)
+            foreach (string extension in extensions)
             {
-                if (audioFileExtensions.Contains(audioFileExtension))
+                if (audioFileExtensions.Contains(extension))
                 {
                     return true;
                 }
@@ -1302,7 +1299,7 @@ namespace GalvoNex.MightyDesktopExplorerExtension
          // CallServer
         private void CallServer(
             string verb,
-            System.Collections.Generic.IEnumerable<string> arguments,
+            IEnumerable<string> arguments,
             bool displayAnswer = false,
             ArgumentList options = null,
             int timeoutSeconds = 60)
