@@ -1094,7 +1094,7 @@ namespace GalvoNex.DotNetExtensions
 				}
 				pos++;
 			}
-			else ch = (char) 0;
+			else ch = '\0';
 
 			return ch;
 		}
@@ -1683,7 +1683,7 @@ namespace GalvoNex.DotNetExtensions
 		{
 			// The end is detected through the character read at pos being '\0', so a NUL character
 			// in the text is also treated as the end.
-			get { return text.Char(pos) == (char) 0; }
+			get { return text.Char(pos) == '\0'; }
 		}
 
 		public bool IsAtEndIgnoringWhitespace
